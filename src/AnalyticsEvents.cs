@@ -1,0 +1,17 @@
+namespace OBTAVEL{
+	/// <summary>
+	/// Values are explicit and have gaps; keep existing numbers when adding events.
+	/// </summary>
+	public enum AnalyticsEvents{
+		StartApplication	= 0,
+		CloseApplication	= 1,
+		LogScreen			= 2,
+		OpenPub				= 5,
+		OpenPromo			= 6,
+		Custom				= 7,
+		LevelComplete		= 10,
+		DownloadFromServer	= 11,
+		Notification		= 12,
+		VersionApplication	= 13
+	}
+}

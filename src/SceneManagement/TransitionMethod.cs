@@ -1,0 +1,6 @@
+namespace OBTAVEL.SceneManagement{
+
+	[System.Serializable]
+	public enum TransitionMethod{ Default, Tween, None }
+
+}

@@ -1,0 +1,4 @@
+namespace OBTAVEL{
+	[System.Serializable]
+	public enum TextFormat : byte{ none, json, xml, Obsolete }
+}
