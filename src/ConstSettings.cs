@@ -73,4 +73,7 @@ namespace OBTAVEL {
         public string path_game_folder = "Assets/Game";
     }
 
+    /// <summary> The editor settings asset that path_to_editor_settings names. </summary>
+    public class EditorSettingsData : EditorOBTAVELSettingsData {}
+
 }

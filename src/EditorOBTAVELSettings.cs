@@ -12,7 +12,9 @@ namespace OBTAVEL {
             Init();
         }
 
-        internal static void Init() {}
+        internal static void Init() {
+            settings = CreateAsset<EditorSettingsData>(path_to_editor_settings, typeof(EditorSettingsData).Name);
+        }
 
         /// <summary>
         /// typeName and path are unused; the asset is only created in memory, not saved.

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 namespace OBTAVEL {
     [RequireComponent(typeof(Graphic))]
     [RequireComponent(typeof(CanvasGroup))]
-    public abstract class ServiceFade : AgentObject<ServiceFade> {
+    public class ServiceFade : AgentObject<ServiceFade> {
         protected new const string prefab_path = "FadeScreen";
 
         CanvasGroup fade_group;

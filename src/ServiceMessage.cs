@@ -2,7 +2,7 @@ using UnityEngine.UI;
 using UnityEngine;
 
 namespace OBTAVEL {
-    public abstract class ServiceMessage : AgentObject<ServiceMessage> {
+    public class ServiceMessage : AgentObject<ServiceMessage> {
 
         protected new const string prefab_path = "ServiceMessage";
         [SerializeField]

@@ -18,7 +18,7 @@ namespace OBTAVEL.Localization
 
 		public LoadableLangText(string path, TextFormat formatFile, LoadResult onDone, Languages.Language target_lang = Languages.Language.None) : base(path)
 		{
-			if (target_lang != Languages.Language.None && format != TextFormat.Obsolete) { path += target_lang.ToString(); }
+			if (target_lang != Languages.Language.None && formatFile != TextFormat.Obsolete) { path += target_lang.ToString(); }
 			in_resources = !path.StartsWith("http");
 			if (!in_resources)
 			{
