@@ -36,6 +36,7 @@ namespace OBTAVEL.Localization
 		[XmlArrayItemAttribute("String")]
 		public LocalTextData[] data;
 		/// <summary>The language with which the data was loaded. Null if the data isn't valid for any reason.</summary>
+		[XmlIgnore]
 		public Languages.Language loaded_lang { get; internal set; }
 
 		///<summary>Tries to parse text to localization text depending on it's format. </summary>
