@@ -9,14 +9,14 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor, WebGLPlayer, WSAPlayerX86 }
+	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxEditor, WebGLPlayer, WSAPlayerX86 }
 
 	public enum SystemLanguage { English, Russian, German, French, Spanish, Italian, Portuguese, Chinese, Japanese, Korean, Ukrainian, Turkish, Unknown }
 
 	/// <summary>Unity's order: three rows top to bottom, three columns left to right.</summary>
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
-	public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, A = 97 }
+	public enum KeyCode { None = 0, Escape = 27, Space = 32 }
 
 	public enum RuntimeInitializeLoadType { AfterSceneLoad, BeforeSceneLoad }
 
@@ -154,8 +154,7 @@ namespace UnityEngine
 
 		public WWW(string url)
 		{
-			task = url.StartsWith("http") ? client.GetStringAsync(url) : Task.FromResult(File.ReadAllText(url));
-			try { task.Wait(0); } catch (AggregateException) {}
+			task = url.StartsWith("http") ? client.GetStringAsync(url) : Task.Run(() => File.ReadAllText(url));
 		}
 
 		public bool isDone { get { return task.IsCompleted; } }
