@@ -279,7 +279,7 @@ namespace UnityEngine
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) { return Scheduler.Start(this, routine); }
 
-		public void StopCoroutine(Coroutine routine) { Scheduler.Stop(this, routine); }
+		public void StopCoroutine(Coroutine routine) { if (routine != null) Scheduler.Stop(this, routine); }
 
 		public void StopAllCoroutines() { Scheduler.Stop(this, null); }
 
