@@ -40,9 +40,8 @@ namespace UnityEngine
 			Input.pressed = new System.Collections.Generic.HashSet<KeyCode>();
 			SceneManager.RunLoads();
 			foreach (GameObject go in GameObject.live.ToArray())
-				if (go.activeInHierarchy)
-					foreach (Component c in go.components.ToArray())
-						if (c is Behaviour && ((Behaviour)c).enabled && c.awoken && !c.destroyed) Messages.Send(c, "Update");
+				foreach (Component c in go.components.ToArray())
+					if (c is Behaviour && ((Behaviour)c).enabled && c.awoken && !c.destroyed && go.activeInHierarchy) Messages.Send(c, "Update");
 			Scheduler.RunInvokes();
 			Scheduler.RunRoutines(false);
 			Scheduler.RunRoutines(true);
