@@ -12,8 +12,8 @@ namespace OBTAVEL {
 
         public static ServiceMessage Show(string message, float duration = 0) {
             // Missing prefab falls back to a plain agent marked empty, so chained calls and Hide
-            // do nothing instead of failing.
-            if (CheckUIAgent(prefab_path, false)) {
+            // do nothing instead of failing; later calls keep returning it.
+            if (!(agent && agent.is_empty_prefab) && CheckUIAgent(prefab_path, false)) {
                 agent.gameObject.SetActive(true);
                 agent.message.text = message;
                 // Cancels a pending hide from an earlier message so it cannot hide this one.

@@ -167,10 +167,17 @@ namespace Tests
 				offer.skipped_scenes = new HashSet<string> { "Game" };
 				World.SwitchTo("Menu");
 				Assert.Equal(1, offer.dialogs);
+
+				offer.skipped_scenes = null;
+				AdsInterop.InterstitialEvent(AdNetworkStandIn.network_name, false);
+				World.SwitchTo("Game");
+				Assert.Equal(1, offer.dialogs);
+				Assert.False(AdsInterop.interstitial_shown);
 			}
 			finally
 			{
 				SceneLoaderBase.RemoveOffer(offer);
+				AdsInterop.InterstitialEvent(AdNetworkStandIn.network_name, true);
 			}
 		}
 
@@ -246,8 +253,10 @@ namespace Tests
 
 			succeeded.Clear();
 			store.MarkPaid("sku.gems");
+			store.MarkPaid("sku.vip");
 			BillingManagerBase.RestoreProducts();
-			Assert.Equal(new[] { "Gems" }, succeeded);
+			Assert.Equal(new[] { "Vip" }, succeeded);
+			store.Refund("sku.vip");
 		}
 
 		[Fact]

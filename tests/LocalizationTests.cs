@@ -88,6 +88,28 @@ namespace Tests
 		}
 
 		[Fact]
+		public void DetectionPassesOverLanguagesTheProjectLacks()
+		{
+			var settings = OBTAVELSettings.settings;
+			Language[] languages = settings.languages;
+			settings.languages = new[] { Language.English, Language.Russian, Language.German };
+			Languages.SaveSetting(Language.Japanese);
+			try
+			{
+				Application.systemLanguage = SystemLanguage.Russian;
+				Assert.Equal(Language.Russian, Languages.GetLanguage());
+				Application.systemLanguage = SystemLanguage.Korean;
+				Assert.Equal(Language.English, Languages.GetLanguage());
+			}
+			finally
+			{
+				Application.systemLanguage = SystemLanguage.English;
+				settings.languages = languages;
+				Languages.SaveSetting(Language.English);
+			}
+		}
+
+		[Fact]
 		public void SetLanguageLoadsTextAndSoundsAndSavesTheChoice()
 		{
 			LocalizationManager.SetLanguage(Language.Russian);

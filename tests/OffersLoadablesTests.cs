@@ -120,12 +120,15 @@ namespace Tests
 			var for_game = new Probe("for game", 3).SetNecessaryFor(new HashSet<string> { "Game" });
 			var cleared = new Probe("cleared", 3).SetNecessaryAll().ClearNecessaryAll();
 			var progress = new List<float>();
-			Action<float> on_progress = progress.Add;
+			var while_loading = new List<float>();
+			Action<float> on_progress = p => { progress.Add(p); if (preloaded.runs == 1 && !preloaded.isDone) while_loading.Add(p); };
 			SceneLoaderBase.OnLoadProgressChange += on_progress;
 			try
 			{
 				World.SwitchTo("Splash", TransitionMethod.Tween);
 				Assert.True(preloaded.isDone);
+				Assert.Equal(3, while_loading.Count);
+				Assert.True(while_loading.Last() > while_loading.First());
 				Assert.False(for_game.isDone);
 				Assert.True(progress.Count >= 3);
 				Assert.Equal(progress.Skip(1).OrderBy(p => p), progress.Skip(1));

@@ -115,6 +115,26 @@ namespace Tests
 			UnityEngine.Object.Destroy(ui);
 		}
 
+		[Fact]
+		public void ServiceMessageWithoutItsPrefabKeepsAnEmptyAgent()
+		{
+			string prefab = Path.Combine(AppContext.BaseDirectory, "Resources", "ServiceMessage.prefab");
+			UnityEngine.Object.Destroy(ServiceMessage.Show("").gameObject);
+			File.Move(prefab, prefab + ".off");
+			ServiceMessage empty = null;
+			try
+			{
+				empty = ServiceMessage.Show("first");
+				Assert.Same(empty, ServiceMessage.Show("second").SetMessage("set"));
+				ServiceMessage.Hide();
+			}
+			finally
+			{
+				File.Move(prefab + ".off", prefab);
+				UnityEngine.Object.Destroy(empty);
+			}
+		}
+
 		class SizedLoadable : LoadableObject
 		{
 			float done;

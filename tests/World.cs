@@ -23,6 +23,7 @@ namespace Tests
 			File.Delete(Path.Combine(AppContext.BaseDirectory, "PlayerPrefs.json"));
 			var settings = OBTAVEL.OBTAVELSettings.settings;
 			settings.splash_scenes = new[] { "Splash" };
+			settings.languages = new[] { OBTAVEL.Languages.Language.English, OBTAVEL.Languages.Language.Russian };
 			settings.first_scene_name = "Menu";
 			settings.splash_duration = 1f;
 			settings.transition_duration = 0.25f;

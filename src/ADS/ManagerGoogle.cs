@@ -21,12 +21,14 @@ namespace OBTAVEL {
 		}
 
 		/// <summary>
-		/// Returns whether the interstitial was shown. One that is not shown still raises
+		/// Returns whether the interstitial was shown: only while ads are enabled and a network has
+		/// reported one ready. One that is not shown still raises
 		/// OnInterstitialClosed on the next frame when closed_if_not_shown is set, so those who
 		/// wait for the close go on.
 		/// </summary>
 		public static bool ShowInterstitial(bool show_home_ads = false, bool closed_if_not_shown = true) {
-			bool shown = !ads_disabled && AdsInterop.ShowInterstitialAd(show_home_ads);
+			bool shown = !ads_disabled && AdEventsListener.GetSrcReady(AdEventsListener.EventSource.Interstitial)
+				&& AdsInterop.ShowInterstitialAd(show_home_ads);
 			if (!shown && closed_if_not_shown) AdsInterop.InterstitialClosed();
 			return shown;
 		}

@@ -9,10 +9,10 @@ namespace OBTAVEL {
 
 		const string language_pref = "OBTAVEL:Language";
 
-		/// <summary> The saved choice, else the system language when the project has it, else the project's first language. </summary>
+		/// <summary> The saved choice or else the system language, each when the project has it, else the project's first language. </summary>
 		public static Language DetectLanguage() {
 			Language lang;
-			if (Enum.TryParse(PlayerPrefs.GetString(language_pref), out lang) && lang != Language.None) return lang;
+			if (Enum.TryParse(PlayerPrefs.GetString(language_pref), out lang) && IsAvailable(lang)) return lang;
 			if (Enum.TryParse(Application.systemLanguage.ToString(), out lang) && IsAvailable(lang)) return lang;
 			var languages = OBTAVELSettings.settings.languages;
 			return languages.Length > 0 ? languages[0] : Language.None;

@@ -432,7 +432,8 @@ namespace OBTAVEL.SceneManagement
 							SceneLoaderBase.ChangeLoadProgress(load_percent);
 
 							object current_action = action.Current;
-							yield return current_action;
+							if (!(current_action is IEnumerator))
+								yield return current_action;
 
 							string sizes = temp_loadable.GetProgressBytesString();
 							if (!string.IsNullOrEmpty(sizes))

@@ -20,7 +20,7 @@ namespace Plugins
 		/// <summary>The key that Init was given.</summary>
 		public string public_key { get; private set; }
 
-		/// <summary>A test's own call: the next purchase of the sku is paid.</summary>
+		/// <summary>A test's own call: the sku is paid, for every purchase and restore, until Refund.</summary>
 		public void MarkPaid(string sku) { paid.Add(sku); }
 
 		/// <summary>A test's own call: the store refunds a paid sku.</summary>
@@ -45,10 +45,11 @@ namespace Plugins
 			else if (OnPurchaseSucceded != null) OnPurchaseSucceded(prod.sku);
 		}
 
+		/// <summary>Reports the paid skus, except those that the settings' products make Consumable.</summary>
 		public void Restore()
 		{
 			foreach (string sku in paid)
-				if (OnPurchaseSucceded != null) OnPurchaseSucceded(sku);
+				if (BillingManagerBase.GetProductType(sku) != ProductType.Consumable && OnPurchaseSucceded != null) OnPurchaseSucceded(sku);
 		}
 	}
 }
