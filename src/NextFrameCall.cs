@@ -40,8 +40,8 @@ namespace OBTAVEL {
             CheckAgent();
             // Duplicate check compares delegates by target and method, so the same method group is
             // queued only once until drained.
-            if (!Contains(action)) {
-                lock (_executionQueue) {
+            lock (_executionQueue) {
+                if (!Contains(action)) {
                     _executionQueue.Enqueue(action);
                 }
             }
@@ -57,8 +57,9 @@ namespace OBTAVEL {
             }
 
             CheckAgent();
-            // Read without the lock, so a call from another thread can race with Add or Update.
-            return _executionQueue.Contains(action);
+            lock (_executionQueue) {
+                return _executionQueue.Contains(action);
+            }
         }
     }
 }

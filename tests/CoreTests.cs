@@ -17,6 +17,16 @@ namespace Tests
 		public void StartRunsTheSplashSequenceToTheFirstScene()
 		{
 			Assert.Equal(new[] { "InitScene", "Splash", "Menu" }, World.scenes_seen);
+
+			// A splash shorter than its own transition still ends on the first scene.
+			World.SwitchTo("Game");
+			OBTAVELSettings.settings.splash_duration = 0.1f;
+			try
+			{
+				SceneLoaderBase.LoadSplash();
+				World.RunUntil(() => SceneLoaderBase.IsSceneActive("Menu") && !SceneLoaderBase.IsLoadingLevel());
+			}
+			finally { OBTAVELSettings.settings.splash_duration = 1f; }
 		}
 
 		[Theory]

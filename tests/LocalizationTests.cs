@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -198,6 +199,15 @@ namespace Tests
 			Assert.Equal("a, b", rows[0]["Text"]);
 			Assert.Equal(3, rows[0]["Count"]);
 			Assert.Equal(2.5f, rows[1]["Count"]);
+
+			// A device whose decimal separator is a comma still reads the file's dotted decimals.
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			var comma_decimals = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+			comma_decimals.NumberFormat.NumberDecimalSeparator = ",";
+			comma_decimals.NumberFormat.NumberGroupSeparator = ".";
+			CultureInfo.CurrentCulture = comma_decimals;
+			try { Assert.Equal(2.5f, CSVReader.Read("Keys,Count\nsecond,2.5\n")[0]["Count"]); }
+			finally { CultureInfo.CurrentCulture = culture; }
 		}
 	}
 }

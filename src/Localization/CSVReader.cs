@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using UnityEngine;
 
@@ -28,9 +29,9 @@ namespace OBTAVEL.Localization
 					value = value.TrimStart(quote).TrimEnd(quote).Replace(@"\", "");
 					object finalValue = value;
 					int n; float f;
-					if (int.TryParse(value, out n))
+					if (int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out n))
 						finalValue = n;
-					else if (float.TryParse(value, out f))
+					else if (float.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out f))
 						finalValue = f;
 					entry[header[j]] = finalValue;
 				}

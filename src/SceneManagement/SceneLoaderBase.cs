@@ -211,9 +211,12 @@ namespace OBTAVEL.SceneManagement
 			for (int i = 0; i < splash_scenes.Length; i++)
 			{
 				// The wait counts from the switch call, so it includes the fade and load time of
-				// that splash.
+				// that splash. A transition that outlasts it is waited for, so the next switch is
+				// not refused.
 				SwitchToScene(splash_scenes[i], TransitionMethod.Default, -1, LoadSceneMode.Single);
 				yield return new WaitForSeconds(splash_duration);
+				while (IsLoadingLevel())
+					yield return null;
 			}
 
 			SwitchToScene(first_scene, TransitionMethod.Default, -1, LoadSceneMode.Single);

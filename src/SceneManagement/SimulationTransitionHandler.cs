@@ -10,8 +10,8 @@ namespace OBTAVEL.SceneManagement
 		private readonly Action OnScreenChanged;
 
 		/// <summary>
-		/// Fades to black, runs OnScreenChanged while the screen is hidden, then fades back. No
-		/// scene is loaded.
+		/// Fades to fade_color (black unless set), runs OnScreenChanged while the screen is hidden,
+		/// then fades back. No scene is loaded.
 		/// </summary>
 		internal SimulationTransitionHandler(Action OnScreenChanged, bool show_ads, float override_duration): base(override_duration)
 		{
@@ -66,7 +66,7 @@ namespace OBTAVEL.SceneManagement
 			if (resources_loading && visible_loading_ui)
 				ServiceFade.HideLoadingUI();
 
-			ServiceFade.FadeScreen(0f, fade_duration, SceneLoaderBase.CompleteTransition, Color.black);
+			ServiceFade.FadeScreen(0f, fade_duration, SceneLoaderBase.CompleteTransition, fade_color);
 		}
 	}
 }
