@@ -41,7 +41,7 @@ namespace OBTAVEL {
             // Duplicate check compares delegates by target and method, so the same method group is
             // queued only once until drained.
             lock (_executionQueue) {
-                if (!Contains(action)) {
+                if (!_executionQueue.Contains(action)) {
                     _executionQueue.Enqueue(action);
                 }
             }
