@@ -30,24 +30,24 @@ namespace OBTAVEL {
         static void UpdateLinks() {
             // Picks the newest non-static link, or the newest link if all are static; during a
             // fullscreen ad none is chosen and -1 hides all.
-            int visibler_link = -1;
+            int visible_link = -1;
             if (links_list.Count > 0) {
                 if (!fullscreen_banner_shown) {
                     for (int i = links_list.Count-1; i >= 0; --i) {
                         if (!links_list[i].IsStatic) {
-                            visibler_link = i;
+                            visible_link = i;
                             break;
                         }
                     }
-                    if (visibler_link < 0) {
-                        visibler_link = links_list.Count-1;
+                    if (visible_link < 0) {
+                        visible_link = links_list.Count-1;
                     }
                 }
-                ShowLink(visibler_link);
+                ShowLink(visible_link);
             }
             
             // Reported as visible while a fullscreen ad is on, even with no link shown.
-            ExternalLinkVisible(visibler_link >= 0 || fullscreen_banner_shown);
+            ExternalLinkVisible(visible_link >= 0 || fullscreen_banner_shown);
         }
 
         static void ShowLink(int link) {

@@ -158,9 +158,9 @@ namespace OBTAVEL.ADS{
 			if( aspect == 0 ){
 				size = GetAdSizeForCurrentScreen( banner_size ); 
 			}else{
-				BannerProp a = GetBannerProp( aspect );
-				if ( a != null ){
-					size = a.GetAdSizeOnScreen( banner_size, Screen.width, Screen.height );
+				BannerProp aspect_info = GetBannerProp( aspect );
+				if ( aspect_info != null ){
+					size = aspect_info.GetAdSizeOnScreen( banner_size, Screen.width, Screen.height );
 				}
 			}
 			Vector2 topLeft = GetBannerTopLeftCorner( banner_pos, size ); 

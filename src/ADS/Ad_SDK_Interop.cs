@@ -22,7 +22,7 @@ namespace OBTAVEL.ADS
 		{
 			AwakeStatic.Done(typeof(AdEventsListener));
 			AdsInterop.OnBannerEvent += AdsInterop_OnBannerEvent;
-			AdsInterop.OnInterstitialEvent += AdsInterop_OnInterEvent;
+			AdsInterop.OnInterstitialEvent += AdsInterop_OnInterstitialEvent;
 			AdsInterop.OnNativeEvent += AdsInterop_OnNativeEvent;
 			AdsInterop.OnRewardedEvent += AdsInterop_OnRewardedEvent;
 		}
@@ -37,7 +37,7 @@ namespace OBTAVEL.ADS
 			AdEvent(net, EventSource.Native, available);
 		}
 
-		private static void AdsInterop_OnInterEvent(string net, bool available)
+		private static void AdsInterop_OnInterstitialEvent(string net, bool available)
 		{
 			AdEvent(net, EventSource.Interstitial, available);
 		}

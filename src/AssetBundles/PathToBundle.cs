@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.IO;
-using Version = System.String;
 
 namespace OBTAVEL.AssetBundles
 {
@@ -39,7 +38,7 @@ namespace OBTAVEL.AssetBundles
 			return Path(lang, GetPlatformFolderName(), OBTAVELSettings.settings.global_assets_version.ToString());
 		}
 
-		public string Path(Version version_folder, Languages.Language lang = Languages.Language.None)
+		public string Path(string version_folder, Languages.Language lang = Languages.Language.None)
 		{
 			return Path(lang, GetPlatformFolderName(), version_folder);
 		}
@@ -51,7 +50,7 @@ namespace OBTAVEL.AssetBundles
 		/// <param name="lang">If set to anything except null will be added to path.</param>
 		/// <param name="platform_folder">Platform folder.</param>
 		/// <param name="version_folder">Version folder.</param>
-		public string Path(Languages.Language lang, string platform_folder, Version version_folder, bool editor_local = true)
+		public string Path(Languages.Language lang, string platform_folder, string version_folder, bool editor_local = true)
 		{
 			string path;
 

@@ -54,7 +54,7 @@ namespace OBTAVEL.SceneManagement
 		static string suspended_scene;
 		#endregion
 		#region Loadable Resources Handling
-		private static List<ILoadable> loaddable_list = new List<ILoadable> ();
+		private static List<ILoadable> loadable_list = new List<ILoadable> ();
 		#endregion
 		#region After Scene, after built-in scenes.
 		/// <summary>
@@ -352,11 +352,11 @@ namespace OBTAVEL.SceneManagement
 		public static void AddLoadable (ILoadable loadable)
 		{
 			// Duplicates are matched by identifier. The first one registered is kept.
-			for (int i = 0; i < loaddable_list.Count; i++)
-				if (loaddable_list[i].identifier == loadable.identifier)
+			for (int i = 0; i < loadable_list.Count; i++)
+				if (loadable_list[i].identifier == loadable.identifier)
 					return;
 
-			loaddable_list.Add (loadable);
+			loadable_list.Add (loadable);
 		}
 
 		public static void RemoveLoadable (ILoadable loadable)
@@ -373,16 +373,16 @@ namespace OBTAVEL.SceneManagement
 			if (string.IsNullOrEmpty(identifier))
 				return;
 
-			for (int i = 0; i < loaddable_list.Count; i++)
-				if (identifier == loaddable_list[i].identifier)
+			for (int i = 0; i < loadable_list.Count; i++)
+				if (identifier == loadable_list[i].identifier)
 				{
-					loaddable_list[i].Dispose ();
+					loadable_list[i].Dispose ();
 
 					// During a transition the entry is disposed but kept, because
 					// LoadResourcesAction may be iterating the list. The whole list is cleared
 					// when that pass ends.
 					if (!IsLoadingLevel ())
-						loaddable_list.RemoveAt (i);
+						loadable_list.RemoveAt (i);
 
 					return;
 				}
@@ -390,16 +390,16 @@ namespace OBTAVEL.SceneManagement
 
 		public static T FindLoadable<T> () where T : ILoadable
 		{
-			for (int i = 0; i < loaddable_list.Count; i++)
-				if (loaddable_list[i] is T)
-					return (T)loaddable_list[i];
+			for (int i = 0; i < loadable_list.Count; i++)
+				if (loadable_list[i] is T)
+					return (T)loadable_list[i];
 
 			return default(T);
 		}
 
 		public static bool IsResourcesAreWaiting()
 		{
-			return loaddable_list.Count > 0;
+			return loadable_list.Count > 0;
 		}
 
 		internal static IEnumerator LoadResourcesAction ()
@@ -410,24 +410,24 @@ namespace OBTAVEL.SceneManagement
 				ServiceMessage service_mes = null;
 				float load_percent = 0;
 
-				for (int i = 0; i < loaddable_list.Count; i++)
+				for (int i = 0; i < loadable_list.Count; i++)
 				{
-					ILoadable temp_loadable = loaddable_list[i];
+					ILoadable loadable = loadable_list[i];
 					// Each loadable gets an equal share of the bar. With 4 loadables, the third (i
 					// = 2) moves the bar from 0.5 to 0.75 by its own progress.
-					float done_percent = i * (1f / loaddable_list.Count);
+					float done_percent = i * (1f / loadable_list.Count);
 
 					// Yielded IEnumerators are pushed and stepped here, so nested coroutines run
 					// in place and progress keeps updating between them.
 					Stack<IEnumerator> instructions = new Stack<IEnumerator>(1);
-					instructions.Push(temp_loadable.GetEnumerator());
+					instructions.Push(loadable.GetEnumerator());
 
 					while (instructions.Count>0)
 					{
 						IEnumerator action = instructions.Peek();
 						if (action.MoveNext())
 						{
-							float put_percent = done_percent + (temp_loadable.progress / loaddable_list.Count);
+							float put_percent = done_percent + (loadable.progress / loadable_list.Count);
 							// The shown progress moves at most Time.deltaTime per step, so a full
 							// bar takes at least one second.
 							load_percent = Mathf.MoveTowards(load_percent, put_percent, Time.deltaTime);
@@ -438,7 +438,7 @@ namespace OBTAVEL.SceneManagement
 							if (!(current_action is IEnumerator))
 								yield return current_action;
 
-							string sizes = temp_loadable.GetProgressBytesString();
+							string sizes = loadable.GetProgressBytesString();
 							if (!string.IsNullOrEmpty(sizes))
 							{
 								// The message is created on the first byte-progress text and only
@@ -462,7 +462,7 @@ namespace OBTAVEL.SceneManagement
 
 				// All loadables are dropped after one pass, including any that were disposed
 				// during it.
-				loaddable_list.Clear();
+				loadable_list.Clear();
 			}
 		}
 		#endregion

@@ -67,15 +67,15 @@ namespace OBTAVEL.ADS.Core {
 		}
 
 		protected bool RefreshBanner(){
-			bool sill_show_banner = false;
+			bool show_banner = false;
 			// On other platforms nothing is shown or hidden, but the overrides below are still
 			// reset.
 			if ( Application.isEditor || Application.isMobilePlatform ){
 				
 				string scene_name = SceneLoaderBase.GetCurrentSceneName();
-				sill_show_banner  = IsVisible( scene_name );
+				show_banner  = IsVisible( scene_name );
 				
-				if ( sill_show_banner ){
+				if ( show_banner ){
 					AdPosition pos 			= GetPosition( scene_name );
 					AdSize 	   size 		= GetSize( scene_name );
 
@@ -87,7 +87,7 @@ namespace OBTAVEL.ADS.Core {
 			// Size is reset to null too, because the default applies. Every refresh consumes the
 			// overrides.
 			this.OverrideSettings(null, AdPosition.Undefined);
-			return sill_show_banner;
+			return show_banner;
 		}
 	}
 }
