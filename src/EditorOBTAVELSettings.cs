@@ -21,8 +21,7 @@ namespace OBTAVEL {
         /// </summary>
         internal static T CreateAsset<T>(string path, string typeName) 
         where T : ScriptableObject {
-            T asset = ScriptableObject.CreateInstance<T>();
-            return asset;
+            return ScriptableObject.CreateInstance<T>();
         }
     }
 }

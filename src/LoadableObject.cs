@@ -220,14 +220,13 @@ namespace OBTAVEL
             double progressNum = System.Math.Round(current / num, 2);
             double totalNum = System.Math.Round(total / num, 2);
 
-            string result = string.Format("{0}/{1} {2}"
+            return string.Format("{0}/{1} {2}"
                 , progressNum
                 , totalNum
                 , (place == 0) ? "b" :
                   (place == 1) ? "Kb" :
                   (place == 2) ? "Mb" :
                   (place == 3) ? "Gb" : "b");
-            return result;
         }
     }
 }

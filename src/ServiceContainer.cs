@@ -59,7 +59,7 @@ namespace OBTAVEL {
                 Object.DontDestroyOnLoad(container);
 
                 var es = new GameObject("EventSystem", typeof(EventSystem));
-                es.GetComponent<Transform>().SetParent(container.transform, false);
+                es.transform.SetParent(container.transform, false);
                 es.AddComponent<StandaloneInputModule>().forceModuleActive = true;
             }
         }

@@ -110,7 +110,7 @@ namespace OBTAVEL.ADS{
 
 		public static Vector2 GetAdSizeForScreen( this AdSize ad_size, float screen_width, float screen_height ){
 			// Long side over short side, so portrait and landscape give the same aspect.
-			float aspect = ((float)Mathf.Max(screen_width, screen_height)) / ((float)Mathf.Min(screen_width, screen_height));
+			float aspect = Mathf.Max(screen_width, screen_height) / Mathf.Min(screen_width, screen_height);
 			BannerProp aspect_info = GetBannerProp( aspect );
 			if( aspect_info != null ){
 				return aspect_info.GetAdSizeOnScreen( ad_size, screen_width, screen_height );

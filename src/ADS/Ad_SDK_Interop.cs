@@ -64,17 +64,14 @@ namespace OBTAVEL.ADS
 		
 		public static bool GetSrcReady(EventSource src)
 		{
-			var dict = GetAdReady(src);
-			bool result = false;
-			foreach (var item in dict)
+			foreach (var item in GetAdReady(src))
 			{
 				if (item.Value)
 				{
-					result = true;
-					break;
+					return true;
 				}
 			}
-			return result;
+			return false;
 		}
 
 		public static Dictionary<string, bool> GetAdReady(EventSource src)
