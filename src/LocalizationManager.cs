@@ -96,7 +96,7 @@ namespace OBTAVEL {
                 }
                 // Visible placeholder returned when no text is loaded, so missing localization
                 // shows up on screen.
-                return "####";
+                return LocalizationText.empty;
             }
             return localization_text[key];
         }

@@ -75,7 +75,7 @@ namespace OBTAVEL {
                 var canvas = canvas_obj.AddComponent<Canvas>();
                 canvas.renderMode = RenderMode.ScreenSpaceOverlay;
                 // Highest sorting order, so service UI draws over every other overlay canvas.
-                canvas.sortingOrder = 32767;
+                canvas.sortingOrder = short.MaxValue;
 
                 var scaler = canvas_obj.AddComponent<CanvasScaler>();
                 scaler.uiScaleMode = CanvasScaler.ScaleMode.ScaleWithScreenSize;

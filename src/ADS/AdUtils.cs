@@ -16,7 +16,7 @@ namespace OBTAVEL.ADS{
 				this.resolution = resolution;
 				// Scale against the 320-pixel-wide standard banner; 640 wide gives 2, 480 wide
 				// gives 1.5.
-				banner_scale = banner_size.x / 320f;
+				banner_scale = banner_size.x / AdSize.Standard_banner_320x50.w;
 			}
 			/// <summary>
 			/// Compares only the longer sides, so orientation does not matter. A 2960x1440 screen

@@ -26,7 +26,7 @@ namespace OBTAVEL.Localization
 						return data[i].text;
 					}
 				}
-				Debug.LogError("LocalizationManager: " + "Text with key '" + key + "'  does not exist .");
+				Debug.LogError(LocalizationManager.log_prefix + "Text with key '" + key + "'  does not exist .");
 				return empty;
 			}
 		}
