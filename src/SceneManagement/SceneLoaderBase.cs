@@ -435,7 +435,9 @@ namespace OBTAVEL.SceneManagement
 							SceneLoaderBase.ChangeLoadProgress(load_percent);
 
 							object current_action = action.Current;
-							if (!(current_action is IEnumerator))
+							if (current_action is IEnumerator)
+								instructions.Push((IEnumerator)current_action);
+							else
 								yield return current_action;
 
 							string sizes = loadable.GetProgressBytesString();
@@ -448,9 +450,6 @@ namespace OBTAVEL.SceneManagement
 
 								service_mes.SetMessage(sizes + loading_message);
 							}
-
-							if (current_action is IEnumerator)
-								instructions.Push((IEnumerator)current_action);
 						}
 						else
 							instructions.Pop();
